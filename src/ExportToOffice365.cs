@@ -650,7 +650,7 @@ namespace BrabeVio
                             var _TenantType = "common";
                             _access_paramiter.Tenant_type = _TenantType;
                             var publicClientApp = PublicClientApplicationBuilder.CreateWithApplicationOptions(options)
-                                .WithAuthority(AzureCloudInstance.AzurePublic, _TenantType, isMSAAccountsInADTenant: true)
+                                .WithAuthority(AzureCloudInstance.AzurePublic, _TenantType, validateAuthority: true)
                                 .Build();
                             if (_access_paramiter._delete_action)
                             {
@@ -889,7 +889,7 @@ namespace BrabeVio
                             var _TenantType = "common";
                             _access_paramiter.Tenant_type = _TenantType;
                             var publicClientApp = PublicClientApplicationBuilder.CreateWithApplicationOptions(options)
-                                .WithAuthority(AzureCloudInstance.AzurePublic, _TenantType, isMSAAccountsInADTenant: true)
+                                .WithAuthority(AzureCloudInstance.AzurePublic, _TenantType, validateAuthority: true)
                                 .Build();
                             if (_access_paramiter._delete_action)
                             {
