@@ -67,7 +67,6 @@ namespace Aspose.Email.Mapi
         {
             this.message = message;
             Subject = message.Subject;
-            Body = message.TextBody;
         }
 
         public string MessageClass { get; set; } = "IPM.Note";

@@ -57,7 +57,7 @@ namespace Microsoft.Exchange.WebServices.Data
         }
 
         /// <summary>The folder's path below the store folder, for a folder that was bound or created.</summary>
-        public string UniqueId { get; }
+        internal string UniqueId { get; }
 
         public static implicit operator FolderId(WellKnownFolderName folderName)
         {
@@ -202,11 +202,8 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public MimeContent(string characterSet, byte[] content)
         {
-            CharacterSet = characterSet;
             Content = content;
         }
-
-        public string CharacterSet { get; }
 
         public byte[] Content { get; }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Aspose.Email.Mapi;
 using Microsoft.Exchange.WebServices.Data;
 
@@ -46,7 +47,7 @@ namespace vsoftware_comman_api
                 Folder parentFolder = Folder.Bind(exservices, new FolderId(WellKnownFolderName.MsgFolderRoot, mailbox));
                 foreach (string name in folderPath.Split(new[] { "\\", "/" }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    Folder found = exservices.FindFolders(parentFolder.Id, new FolderView(int.MaxValue)).FindLast(f => f.DisplayName == name);
+                    Folder found = exservices.FindFolders(parentFolder.Id, new FolderView(int.MaxValue)).LastOrDefault(f => f.DisplayName == name);
                     if (found == null)
                     {
                         found = new Folder(exservices) { DisplayName = name, FolderClass = string.IsNullOrEmpty(folderType) ? FolderClassOf(name) : folderType };
