@@ -581,8 +581,8 @@ namespace BrabeVio
                     // and a refresh happens.
                     if (TimeRemain < 10)
                     {
-                        // The flag is set before the refresh and cleared only on success. LoadData
-                        // polls this flag while it waits for a service.
+                        // The flag is set before the refresh and cleared at the end of this method,
+                        // whatever the outcome. LoadData polls this flag while it waits for a service.
                         ews_refresh = true;
                         printTokenMsg("Please wait -- refresh access token");
                         if (_access_paramiter != null)
@@ -744,6 +744,9 @@ namespace BrabeVio
 
             }
             printTokenMsg(TokanStatus);
+            // The flag is cleared at the end whatever the outcome, so a waiting LoadData always
+            // resumes.
+            ews_refresh = false;
 
         }
 
@@ -1055,8 +1058,8 @@ namespace BrabeVio
 
            
             // Without a service it first borrows the one on the access parameters. Failing that,
-            // it starts a token refresh and polls every second until the refresh flag clears. If
-            // the refresh never clears the flag, this wait does not end.
+            // it starts a token refresh and polls every second until the refresh flag clears. The
+            // refresh clears it whatever the outcome, so a failed sign-in leaves no service.
             if (exservices == null)
             {
                 if (_access_paramiter.exservices != null)
@@ -1091,6 +1094,7 @@ namespace BrabeVio
                 // Cancel is checked between rows and between items. An item already being sent or
                 // retried finishes its current loop first.
                 cancel_process = false;
+                errormessage = "";
                 foreach (var sourceFileListObj in sourceFileListData)
                 {
                     if (cancel_process)
@@ -1180,6 +1184,10 @@ namespace BrabeVio
                                                 System.Threading.Thread.Sleep(9999);
                                             }
 
+                                        }
+                                        if (o365_Lib.EWS_CurrentFolder == null)
+                                        {
+                                            errormessage = "Error -- folder not created: " + foldertreePath;
                                         }
                                         try
                                         {
@@ -1294,6 +1302,10 @@ namespace BrabeVio
                                                                     System.Threading.Thread.Sleep(10000);
                                                                 }
                                                             }
+                                                            if (msgsaveStatus.StartsWith("Error"))
+                                                            {
+                                                                errormessage = msgsaveStatus;
+                                                            }
                                                             inoutsd++;
                                                             if (TempMapiMessage.Subject != null)
                                                             {
@@ -1371,6 +1383,10 @@ namespace BrabeVio
                                                                                     System.Threading.Thread.Sleep(10000);
                                                                                 }
                                                                             }
+                                                                            if (msgsaveStatus.StartsWith("Error"))
+                                                                            {
+                                                                                errormessage = msgsaveStatus;
+                                                                            }
                                                                             inoutsd++;
                                                                             if (TempMailMessage.Subject != null)
                                                                             {
@@ -1444,6 +1460,10 @@ namespace BrabeVio
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
                                                                         }
+                                                                        if (msgsaveStatus.StartsWith("Error"))
+                                                                        {
+                                                                            errormessage = msgsaveStatus;
+                                                                        }
                                                                         inoutsd++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
@@ -1503,6 +1523,10 @@ namespace BrabeVio
                                                                                 ReportingMessage(mssgdisplay, inoutsd);
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
+                                                                        }
+                                                                        if (msgsaveStatus.StartsWith("Error"))
+                                                                        {
+                                                                            errormessage = msgsaveStatus;
                                                                         }
                                                                         inoutsd++;
                                                                         if (TempMapiMessage.Subject != null)
@@ -1565,6 +1589,10 @@ namespace BrabeVio
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
                                                                         }
+                                                                        if (msgsaveStatus.StartsWith("Error"))
+                                                                        {
+                                                                            errormessage = msgsaveStatus;
+                                                                        }
                                                                         inoutsd++;
                                                                         if (TempMailMessage.Subject != null)
                                                                         {
@@ -1601,10 +1629,9 @@ namespace BrabeVio
                                 }
 
                             }
-                            catch
+                            catch (Exception ex)
                             {
-
-
+                                errormessage = ex.Message;
                             }
                         }
                     }
@@ -1643,7 +1670,7 @@ namespace BrabeVio
                             buttonImport.Enabled = true;
                             progressBar1.Value = 0;
                             buttonImport.Text = "Completed";
-                            toolStripStatusL1.Text = "Saving process has been completed successfully";
+                            toolStripStatusL1.Text = errormessage == "" ? "Saving process has been completed successfully" : "Saving process has been completed with errors: " + errormessage;
                         }
                     });
                 }
@@ -1655,7 +1682,7 @@ namespace BrabeVio
                         buttonImport.Enabled = true;
                         progressBar1.Value = 0;
                         buttonImport.Text = "Completed";
-                        toolStripStatusL1.Text = "Saving process has been completed successfully";
+                        toolStripStatusL1.Text = errormessage == "" ? "Saving process has been completed successfully" : "Saving process has been completed with errors: " + errormessage;
                     }
                 }
 

@@ -221,20 +221,21 @@ namespace BrabeVio
             {
 
                 int counter = 0;
+                prefixInbox = false;
                 // Case-sensitive and applied anywhere in the path.
                 folderPath = folderPath.Replace("INBOX", "Inbox");
                 ImapFolderInfo currentfolder = null;
 
                 string destpath = "";
                 // Each failed folder creation sets prefixInbox and restarts the whole path with
-                // "Inbox\" in front. Because prefixInbox is a field that stays set, every later
-                // pass and every later call prepends another "Inbox\" level. counter allows six
+                // "Inbox\" in front, once: a path that already starts with it is kept, and each
+                // call starts again without the prefix. counter allows six
                 // restarts (0 to 5); after that a failing level is skipped and the next level is
                 // tried.
                 while (true)
                 {
                     // Remove wrong characters                
-                    if (prefixInbox)
+                    if (prefixInbox && !folderPath.StartsWith("Inbox\\"))
                     {
                         folderPath = "Inbox\\" + folderPath;
                     }
@@ -306,8 +307,9 @@ namespace BrabeVio
                 return currentfolder;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                errormessage = ex.Message;
                 return null;
             }
 
@@ -422,7 +424,7 @@ namespace BrabeVio
         string rootFolder = "Inbox";
         bool cancel_process = false;
         /// <summary>
-        /// Stays true for the rest of the form's life once set by CreateFolder.
+        /// Set by CreateFolder when a folder level fails, for the rest of that call.
         /// </summary>
         bool prefixInbox = false;
         /// <summary>
@@ -455,6 +457,7 @@ namespace BrabeVio
                     // Cleared here as well as in the click handler, so a cancel from an earlier
                     // run does not stop this one.
                     cancel_process = false;
+                    errormessage = "";
 
                     foreach (sourceFileList sourceFileListObj in sourceFileListData)
                     {
@@ -644,9 +647,9 @@ namespace BrabeVio
                                                                         }
                                                                     }
                                                                 }
-                                                                catch
+                                                                catch (Exception ex)
                                                                 {
-
+                                                                    errormessage = ex.Message;
                                                                 }
 
                                                             }
@@ -703,7 +706,7 @@ namespace BrabeVio
                                 buttonCancel.Text = "Exit";
 
                                 labelFol.Text = "--------";
-                                toolStripStatusL1.Text = "Saving process has been completed successfully";
+                                toolStripStatusL1.Text = errormessage == "" ? "Saving process has been completed successfully" : "Saving process has been completed with errors: " + errormessage;
                             }));
                     }
                     else
@@ -715,12 +718,19 @@ namespace BrabeVio
                         buttonCancel.Text = "Exit";
 
                         labelFol.Text = "--------";
-                        toolStripStatusL1.Text = "Saving process has been completed successfully";
+                        toolStripStatusL1.Text = errormessage == "" ? "Saving process has been completed successfully" : "Saving process has been completed with errors: " + errormessage;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    // The run stopped: the error is shown and the buttons are given back, so
+                    // another run can start.
+                    buttonImport.Invoke(new MethodInvoker(delegate
+                    {
+                        buttonImport.Enabled = true;
+                        buttonCancel.Text = "Exit";
+                        toolStripStatusL1.Text = ex.Message;
+                    }));
                 }
             }
         }
@@ -807,16 +817,20 @@ namespace BrabeVio
                             }
                         }
                     }
-                    // Reached only if AppendMessage did not throw; otherwise the .eml file remains
-                    // in tempPath.
+                    // Reached only if AppendMessage did not throw; otherwise the catch deletes
+                    // the .eml file.
                     File.Delete(tempsavepath1);
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    File.Delete(tempsavepath1);
+                    errormessage = ex.Message;
+                }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                errormessage = ex.Message;
             }
         }
 

@@ -3,7 +3,11 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.Identity.Client;
+using Microsoft.Identity.Client.Extensibility;
 using vsoftware_comman_api;
 using Xunit;
 
@@ -79,6 +83,31 @@ namespace BrabeVio.Tests
             using (Export(Olm.Messages(31)))
             {
                 Assert.Equal(30, Items("bob@contoso.example.olm/Inbox").Length);
+            }
+        }
+
+        /// <summary>A sign-in window that the user closes.</summary>
+        class ClosedSignIn : ICustomWebUi
+        {
+            public Task<Uri> AcquireAuthorizationCodeAsync(Uri authorizationUri, Uri redirectUri, CancellationToken cancellationToken)
+            {
+                throw new MsalClientException("authentication_canceled", "User canceled authentication.");
+            }
+        }
+
+        [Fact]
+        public void ImportNowFinishesWhenTheSignInFails()
+        {
+            var form = (ExportToOffice365)Program.CreateDialog("office365", new[] { Program.LoadArchive(Olm.Write("bob@contoso.example.olm", Olm.Messages(1)), false) }.ToList());
+            form._access_paramiter.custom_web_ui = new ClosedSignIn();
+            using (form)
+            {
+                form.Show();
+                Button button = Ui.Find<Button>(form, "buttonImport");
+                button.PerformClick();
+                Ui.Pump(() => Application.OpenForms.Cast<Form>().Any(f => f != form), 30);
+                Application.OpenForms.Cast<Form>().Single(f => f != form).Close();
+                Ui.Pump(() => button.Text == "Completed", 30);
             }
         }
     }
