@@ -38,7 +38,7 @@ namespace BrabeVio
         public ExchangeService exservices { get; set; }
         public System.Collections.Generic.List<string> MailBoxList { get; set; }
         private string pd_title;
-        EWS_Mapping szFrmMapping;
+        EWS_Mapping mappingForm;
         Microsoft.Exchange.WebServices.Data.Folder ContactCurrentFolder;
         Microsoft.Exchange.WebServices.Data.Folder CalendarCurrentFolder;
         Microsoft.Exchange.WebServices.Data.Folder TaskCurrentFolder;
@@ -48,7 +48,7 @@ namespace BrabeVio
         private bool ews_refresh = false;
         private OLMFolderInfo _olm_Current_selected_Folder { get; set; } = null;
 
-        sourceFileList globalsoFileList = new sourceFileList();
+        sourceFileList currentSourceFile = new sourceFileList();
  
         public ExportToOffice365()
         {
@@ -230,11 +230,11 @@ namespace BrabeVio
             List<OLMFolderFiles> olmCurrentFolderpaths = new List<OLMFolderFiles>();
             try
             {
-                if (!globalsoFileList.isFiletoFolderOption)
+                if (!currentSourceFile.isFiletoFolderOption)
                 {
-                    if (globalsoFileList.olmfileInfo != null)
+                    if (currentSourceFile.olmfileInfo != null)
                     {
-                        foreach (OLMFileInfo objx in globalsoFileList.olmfileInfo)
+                        foreach (OLMFileInfo objx in currentSourceFile.olmfileInfo)
                         {
                             // The ".xml" check ignores case and matches anywhere in the name, not
                             // only at the end.
@@ -1105,7 +1105,7 @@ namespace BrabeVio
                     // processed: reader mode, folder and file lists, archive, temp path, target
                     // store name and mailbox. A new library instance is bound to that row's
                     // mailbox.
-                    globalsoFileList = sourceFileListObj;
+                    currentSourceFile = sourceFileListObj;
                     olmreader.szFastConversion = sourceFileListObj.isFiletoFolderOption;
                     olmreader.olmfolderInfo = olmfolderInfo = sourceFileListObj.olmfolderInfo;
                     olmreader.olmfileInfo = olmfileInfo = sourceFileListObj.olmfileInfo;
@@ -1226,9 +1226,9 @@ namespace BrabeVio
                                                     progressBar1.Maximum = 100;
                                                 }
                                             }
-                                            int inoutsd = 0;
+                                            int itemCount = 0;
 
-                                            foreach (OLMFolderFiles objtestjk in olmFolderfileList)
+                                            foreach (OLMFolderFiles folderFile in olmFolderfileList)
                                             {
                                                 try
                                                 {
@@ -1238,15 +1238,15 @@ namespace BrabeVio
 
                                                     }
                                                     OLMMessageInfo TempMessage;
-                                                    if (!globalsoFileList.isFiletoFolderOption)
+                                                    if (!currentSourceFile.isFiletoFolderOption)
                                                     {
-                                                        OLMEntryFile entry = objtestjk.entry;
+                                                        OLMEntryFile entry = folderFile.entry;
                                                         TempMessage = olmreader.ExtractOLMMessageNew(olmreader.zipfile, entry, entry.FileName);
                                                     }
                                                     else
                                                     {
 
-                                                        TempMessage = olmreader.ExtractOLMMessageNew(objtestjk.message_file, globalsoFileList.isFiletoFolderOption);
+                                                        TempMessage = olmreader.ExtractOLMMessageNew(folderFile.message_file, currentSourceFile.isFiletoFolderOption);
                                                     }
                                                     if (TempMessage != null)
                                                     {
@@ -1261,7 +1261,7 @@ namespace BrabeVio
                                                                 // count is shared by every item type in the folder,
                                                                 // except that the contact branch resets it for each
                                                                 // contact list.
-                                                                if (inoutsd > 29)
+                                                                if (itemCount > 29)
                                                                 {
                                                                     break;
                                                                 }
@@ -1298,7 +1298,7 @@ namespace BrabeVio
                                                                     // those into line breaks shows each part on its own
                                                                     // line in the status label.
                                                                     mssgdisplay += msgsaveStatus.Replace("--",Environment.NewLine);
-                                                                    ReportingMessage(mssgdisplay,inoutsd);
+                                                                    ReportingMessage(mssgdisplay,itemCount);
                                                                     System.Threading.Thread.Sleep(10000);
                                                                 }
                                                             }
@@ -1306,15 +1306,15 @@ namespace BrabeVio
                                                             {
                                                                 errormessage = msgsaveStatus;
                                                             }
-                                                            inoutsd++;
+                                                            itemCount++;
                                                             if (TempMapiMessage.Subject != null)
                                                             {
                                                                 // The status line has the form "<save status> --
                                                                 // Saving Message 3/120: ( <subject> )". Here 3 is
                                                                 // the number of items processed so far and 120 is
                                                                 // the number of files in the folder.
-                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + inoutsd.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
-                                                                ReportingMessage(displaymsg, inoutsd);
+                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                ReportingMessage(displaymsg, itemCount);
                                                             }
 
                                                         }
@@ -1342,7 +1342,7 @@ namespace BrabeVio
                                                                     // total to the list size. The trial cap and the
                                                                     // progress bar are then measured per contact list
                                                                     // rather than per folder.
-                                                                    inoutsd = 0;
+                                                                    itemCount = 0;
                                                                     counter = TempMessage.ContactInfo.Count;
                                                                     foreach (ContactInfoData contactInfoData in TempMessage.ContactInfo)
                                                                     {
@@ -1351,22 +1351,22 @@ namespace BrabeVio
 
                                                                             if (SoftwareAs.ToLower() != "full")
                                                                             {
-                                                                                if (inoutsd > 29)
+                                                                                if (itemCount > 29)
                                                                                 {
                                                                                     break;
                                                                                 }
                                                                             }
                                                                             string msgsaveStatus = "";
                                                                             int index = 0;
-                                                                            Aspose.Email.Mapi.MapiContact TempMailMessage;
+                                                                            Aspose.Email.Mapi.MapiContact TempMapiMessage;
                                                                             while (true)
                                                                             {
-                                                                                TempMailMessage = olmreader.CreateMapiContact(contactInfoData);
+                                                                                TempMapiMessage = olmreader.CreateMapiContact(contactInfoData);
                                                                                 if (o365_Lib.exservices != null)
                                                                                 {
                                                                                     if (o365_Lib.EWS_ContactCurrentFolder != null)
                                                                                     {
-                                                                                        msgsaveStatus = o365_Lib.ImportContactItems(o365_Lib.EWS_ContactCurrentFolder.Id, TempMailMessage);
+                                                                                        msgsaveStatus = o365_Lib.ImportContactItems(o365_Lib.EWS_ContactCurrentFolder.Id, TempMapiMessage);
                                                                                     }
                                                                                 }
                                                                                 if (!msgsaveStatus.ToLower().Contains("error") ||
@@ -1379,7 +1379,7 @@ namespace BrabeVio
                                                                                     index++;
                                                                                     string mssgdisplay = "Please wait - uploading again - Attept - " + index.ToString() + Environment.NewLine;
                                                                                     mssgdisplay += msgsaveStatus.Replace("--", Environment.NewLine);
-                                                                                    ReportingMessage(mssgdisplay, inoutsd);
+                                                                                    ReportingMessage(mssgdisplay, itemCount);
                                                                                     System.Threading.Thread.Sleep(10000);
                                                                                 }
                                                                             }
@@ -1387,11 +1387,11 @@ namespace BrabeVio
                                                                             {
                                                                                 errormessage = msgsaveStatus;
                                                                             }
-                                                                            inoutsd++;
-                                                                            if (TempMailMessage.Subject != null)
+                                                                            itemCount++;
+                                                                            if (TempMapiMessage.Subject != null)
                                                                             {
-                                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + inoutsd.ToString() + "/" + counter.ToString() + ": ( " + TempMailMessage.Subject.ToString() + " )";
-                                                                                ReportingMessage(displaymsg, inoutsd);
+                                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                                ReportingMessage(displaymsg, itemCount);
                                                                             }
 
                                                                         }
@@ -1428,7 +1428,7 @@ namespace BrabeVio
 
                                                                         if (SoftwareAs.ToLower() != "full")
                                                                         {
-                                                                            if (inoutsd > 29)
+                                                                            if (itemCount > 29)
                                                                             {
                                                                                 break;
                                                                             }
@@ -1456,7 +1456,7 @@ namespace BrabeVio
                                                                                 index++;
                                                                                 string mssgdisplay = "Please wait - uploading again - Attept - " + index.ToString() + Environment.NewLine;
                                                                                 mssgdisplay += msgsaveStatus.Replace("--", Environment.NewLine);
-                                                                                ReportingMessage(mssgdisplay, inoutsd);
+                                                                                ReportingMessage(mssgdisplay, itemCount);
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
                                                                         }
@@ -1464,11 +1464,11 @@ namespace BrabeVio
                                                                         {
                                                                             errormessage = msgsaveStatus;
                                                                         }
-                                                                        inoutsd++;
+                                                                        itemCount++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + inoutsd.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
-                                                                            ReportingMessage(displaymsg, inoutsd);
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            ReportingMessage(displaymsg, itemCount);
                                                                         }
                                                                     }
                                                                     catch (Exception ex)
@@ -1492,7 +1492,7 @@ namespace BrabeVio
                                                                     {
                                                                         if (SoftwareAs.ToLower() != "full")
                                                                         {
-                                                                            if (inoutsd > 29)
+                                                                            if (itemCount > 29)
                                                                             {
                                                                                 break;
                                                                             }
@@ -1520,7 +1520,7 @@ namespace BrabeVio
                                                                                 index++;
                                                                                 string mssgdisplay = "Please wait - uploading again - Attept - " + index.ToString() + Environment.NewLine;
                                                                                 mssgdisplay += msgsaveStatus.Replace("--", Environment.NewLine);
-                                                                                ReportingMessage(mssgdisplay, inoutsd);
+                                                                                ReportingMessage(mssgdisplay, itemCount);
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
                                                                         }
@@ -1528,11 +1528,11 @@ namespace BrabeVio
                                                                         {
                                                                             errormessage = msgsaveStatus;
                                                                         }
-                                                                        inoutsd++;
+                                                                        itemCount++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + inoutsd.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
-                                                                            ReportingMessage(displaymsg, inoutsd);
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            ReportingMessage(displaymsg, itemCount);
                                                                         }
                                                                     }
                                                                     catch
@@ -1557,22 +1557,22 @@ namespace BrabeVio
 
                                                                         if (SoftwareAs.ToLower() != "full")
                                                                         {
-                                                                            if (inoutsd > 29)
+                                                                            if (itemCount > 29)
                                                                             {
                                                                                 break;
                                                                             }
                                                                         }
                                                                         string msgsaveStatus = "";
                                                                         int index = 0;
-                                                                        Aspose.Email.Mapi.MapiNote TempMailMessage;
+                                                                        Aspose.Email.Mapi.MapiNote TempMapiMessage;
                                                                         while (true)
                                                                         {
-                                                                            TempMailMessage = olmreader.CreateMapiNote(noteInfoData);
+                                                                            TempMapiMessage = olmreader.CreateMapiNote(noteInfoData);
                                                                             if (o365_Lib.exservices != null)
                                                                             {
                                                                                 if (o365_Lib.EWS_NotesCurrentFolder != null)
                                                                                 {
-                                                                                    msgsaveStatus = o365_Lib.ImportStickyNoteItems(o365_Lib.EWS_NotesCurrentFolder.Id, TempMailMessage);
+                                                                                    msgsaveStatus = o365_Lib.ImportStickyNoteItems(o365_Lib.EWS_NotesCurrentFolder.Id, TempMapiMessage);
                                                                                 }
                                                                             }
                                                                             if (!msgsaveStatus.ToLower().Contains("error") ||
@@ -1585,7 +1585,7 @@ namespace BrabeVio
                                                                                 index++;
                                                                                 string mssgdisplay = "Please wait - uploading again - Attept - " + index.ToString() + Environment.NewLine;
                                                                                 mssgdisplay += msgsaveStatus.Replace("--", Environment.NewLine);
-                                                                                ReportingMessage(mssgdisplay, inoutsd);
+                                                                                ReportingMessage(mssgdisplay, itemCount);
                                                                                 System.Threading.Thread.Sleep(10000);
                                                                             }
                                                                         }
@@ -1593,11 +1593,11 @@ namespace BrabeVio
                                                                         {
                                                                             errormessage = msgsaveStatus;
                                                                         }
-                                                                        inoutsd++;
-                                                                        if (TempMailMessage.Subject != null)
+                                                                        itemCount++;
+                                                                        if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + inoutsd.ToString() + "/" + counter.ToString() + ": ( " + TempMailMessage.Subject.ToString() + " )";
-                                                                            ReportingMessage(displaymsg, inoutsd);
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            ReportingMessage(displaymsg, itemCount);
                                                                         }
 
                                                                     }
@@ -1788,43 +1788,43 @@ namespace BrabeVio
                 }
                 if (objectListView1.SelectedItem != null)
                 {
-                    string pstpath = objectListView1.SelectedItem.Text.ToString();
+                    string filePath = objectListView1.SelectedItem.Text.ToString();
                     // The second column holds the mailbox, matching the column order set in the
                     // designer.
-                    string maildbox = objectListView1.SelectedItem.SubItems[1].Text.ToString();
+                    string mailbox = objectListView1.SelectedItem.SubItems[1].Text.ToString();
 
-                    if (pstpath != "" && this.MailBoxList.Count > 0)
+                    if (filePath != "" && this.MailBoxList.Count > 0)
                     {
-                        if (this.szFrmMapping == null)
+                        if (this.mappingForm == null)
                         {
                             {
-                                sourceFileList sourceFileListObj = this.getSourceFileNode(pstpath);
-                                this.szFrmMapping = new EWS_Mapping();
-                                this.szFrmMapping.Owner = this;
-                                this.szFrmMapping.CurrentPSTFile = pstpath;
-                                this.szFrmMapping.OutlookMappingText = maildbox;
-                                this.szFrmMapping.MailBoxList = this.MailBoxList;
-                                this.szFrmMapping.destination_exchange_client_ews = this.exservices;
+                                sourceFileList sourceFileListObj = this.getSourceFileNode(filePath);
+                                this.mappingForm = new EWS_Mapping();
+                                this.mappingForm.Owner = this;
+                                this.mappingForm.CurrentPSTFile = filePath;
+                                this.mappingForm.OutlookMappingText = mailbox;
+                                this.mappingForm.MailBoxList = this.MailBoxList;
+                                this.mappingForm.destination_exchange_client_ews = this.exservices;
 
-                                this.szFrmMapping.StartPosition = FormStartPosition.CenterParent;
+                                this.mappingForm.StartPosition = FormStartPosition.CenterParent;
                                 // On close, the new mapping is applied only if the dialog reports
                                 // a change. The field is cleared so the dialog can be opened
                                 // again.
-                                this.szFrmMapping.FormClosed += delegate
+                                this.mappingForm.FormClosed += delegate
                                 {
-                                    if (this.szFrmMapping != null)
+                                    if (this.mappingForm != null)
                                     {
-                                        if (this.szFrmMapping.changeAction)
+                                        if (this.mappingForm.changeAction)
                                         {
-                                            string source = this.szFrmMapping.CurrentPSTFile;
-                                            string destination = this.szFrmMapping.OutlookMappingText;
+                                            string source = this.mappingForm.CurrentPSTFile;
+                                            string destination = this.mappingForm.OutlookMappingText;
                                             this.ChangeMappingField(source, destination);
                                         }
                                     }
-                                    this.szFrmMapping = null;
+                                    this.mappingForm = null;
                                     this.Enabled = true;
                                 };
-                                this.szFrmMapping.ShowDialog();
+                                this.mappingForm.ShowDialog();
                             }
                         }
                     }

@@ -373,12 +373,12 @@ namespace BrabeVio
             {
 
 
-                if (!globalsoFileList.isFiletoFolderOption)
+                if (!currentSourceFile.isFiletoFolderOption)
                 {
 
-                    if (globalsoFileList.olmfileInfo != null)
+                    if (currentSourceFile.olmfileInfo != null)
                     {
-                        foreach (OLMFileInfo objFolderPI in globalsoFileList.olmfileInfo)
+                        foreach (OLMFileInfo objFolderPI in currentSourceFile.olmfileInfo)
                         {
                             if (folderpath == objFolderPI.FolderPath)
                             {
@@ -420,7 +420,7 @@ namespace BrabeVio
             return folderPIResultList;
         }
 
-        sourceFileList globalsoFileList = new sourceFileList();
+        sourceFileList currentSourceFile = new sourceFileList();
         string rootFolder = "Inbox";
         bool cancel_process = false;
         /// <summary>
@@ -466,7 +466,7 @@ namespace BrabeVio
 
                         // Must be set before getOLMCurrentFolderFileList, which reads
                         // isFiletoFolderOption and olmfileInfo from this object.
-                        globalsoFileList = sourceFileListObj;
+                        currentSourceFile = sourceFileListObj;
 
                         // Reader and form fields are both switched per source file; the reader
                         // extracts with its own copies, and ImportMailItems writes temporary files
@@ -522,7 +522,7 @@ namespace BrabeVio
                                             {
                                                 // A null folder makes SelectFolder throw, and the
                                                 // catch swallows it. The messages are still read and
-                                                // counted, but ImportOffice365Server uploads nothing
+                                                // counted, but ImportImapServer uploads nothing
                                                 // while CurrentFolder is null.
                                                 CurrentFolder = InitFolderPathID(path, "");
                                                 imapclientservices.SelectFolder(CurrentFolder.Name);
@@ -557,7 +557,7 @@ namespace BrabeVio
                                                 {
 
 
-                                                    int counter2 = 0;
+                                                    int itemCount = 0;
                                                     foreach (OLMFolderFiles folderFile in folderPIResultList)
                                                     {
                                                         try
@@ -565,27 +565,27 @@ namespace BrabeVio
                                                             if (cancel_process == true)
                                                                 break;
 
-                                                            OLMMessageInfo eMLMessage = null;
+                                                            OLMMessageInfo olmMessage = null;
 
-                                                            if (!globalsoFileList.isFiletoFolderOption)
+                                                            if (!currentSourceFile.isFiletoFolderOption)
                                                             {
-                                                                eMLMessage = olmreader.ExtractOLMMessageNew(olmreader.zipfile, folderFile.entry, folderFile.entry.FileName);
+                                                                olmMessage = olmreader.ExtractOLMMessageNew(olmreader.zipfile, folderFile.entry, folderFile.entry.FileName);
                                                             }
                                                             else
                                                             {
-                                                                eMLMessage = olmreader.ExtractOLMMessageNew(folderFile.message_file, globalsoFileList.isFiletoFolderOption);
+                                                                olmMessage = olmreader.ExtractOLMMessageNew(folderFile.message_file, currentSourceFile.isFiletoFolderOption);
                                                             }
 
-                                                            if (eMLMessage != null && eMLMessage.messagetype == "email")
+                                                            if (olmMessage != null && olmMessage.messagetype == "email")
                                                             {
                                                                 // Any SoftwareAs other than "full" (any case) caps
                                                                 // each folder at 30 messages: the check runs before
-                                                                // a message is handled, so counter2 values 0 to 29
+                                                                // a message is handled, so itemCount values 0 to 29
                                                                 // pass. A null SoftwareAs throws here, and the
                                                                 // message is dropped by the outer catch.
                                                                 if (SoftwareAs.ToLower() != "full")
                                                                 {
-                                                                    if (counter2 > 29)
+                                                                    if (itemCount > 29)
                                                                     {
                                                                         break;
                                                                     }
@@ -593,7 +593,7 @@ namespace BrabeVio
 
                                                                 try
                                                                 {
-                                                                    MapiMessage message = olmreader.CreateMapiMessage(eMLMessage);                                                                    
+                                                                    MapiMessage message = olmreader.CreateMapiMessage(olmMessage);                                                                    
                                                                     // The filters match substrings of the lower-cased
                                                                     // MessageClass, so any class containing one of these
                                                                     // words is left out, not only exact class names.
@@ -609,7 +609,7 @@ namespace BrabeVio
                                                                                     {
                                                                                         if(!message.MessageClass.ToLower().Contains("distlist"))
                                                                                         {                                                                                           
-                                                                                            ImportOffice365Server(message.MessageClass, message);
+                                                                                            ImportImapServer(message.MessageClass, message);
                                                                                         }
                                                                                     }
                                                                                 }                                                                               
@@ -617,22 +617,22 @@ namespace BrabeVio
                                                                         }
                                                                     }
 
-                                                                    // counter2 also counts items that the class filters
+                                                                    // itemCount also counts items that the class filters
                                                                     // above skipped, so the trial cap and the progress
                                                                     // count include them. Messages whose conversion
                                                                     // threw are not counted.
-                                                                    counter2 += 1;
+                                                                    itemCount += 1;
 
                                                                     if (buttonImport.InvokeRequired)
                                                                     {
                                                                         buttonImport.Invoke(new MethodInvoker(delegate
                                                                             {
-                                                                                progressBar1.Value = counter2;
+                                                                                progressBar1.Value = itemCount;
 
 
                                                                                 if (message.Subject != null)
                                                                                 {
-                                                                                    string retText = "Please wait Saving Message : (" + counter2.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
+                                                                                    string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
                                                                                     toolStripStatusL1.Text = retText;
                                                                                 }
 
@@ -642,7 +642,7 @@ namespace BrabeVio
                                                                     {
                                                                         if (message.Subject != null)
                                                                         {
-                                                                            string retText = "Please wait Saving Message : (" + counter2.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
+                                                                            string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
                                                                             toolStripStatusL1.Text = retText;
                                                                         }
                                                                     }
@@ -738,7 +738,7 @@ namespace BrabeVio
         /// <summary>
         /// Uploads only while CurrentFolder is set; both message-class branches do the same upload.
         /// </summary>
-        private void ImportOffice365Server(string itemType, MapiMessage message)
+        private void ImportImapServer(string itemType, MapiMessage message)
         {
             try
             {
@@ -813,7 +813,7 @@ namespace BrabeVio
                             {
                                 // Appends to the folder last selected on the client, not to the
                                 // CurrentFolder field.
-                                imapclientservices.AppendMessage(imapclientservices.CurrentFolder.Name, tempsavepath1);// add item to Office365
+                                imapclientservices.AppendMessage(imapclientservices.CurrentFolder.Name, tempsavepath1);// add item to the IMAP folder
                             }
                         }
                     }
