@@ -562,7 +562,6 @@ namespace BrabeVio
             {
                 try
                 {
-                    System.DateTimeOffset start1 = _access_paramiter.session_expire_time;
                     TokanStatus = _access_paramiter.currentmailbox + " Tokan Expire Time : " + _access_paramiter.session_expire_time.LocalDateTime.ToString();
                     TimeRemain = _access_paramiter.session_expire_time.LocalDateTime.Subtract(end).TotalMinutes;
                     TokanStatus = TokanStatus + " (Minute :" + TimeRemain.ToString() + ")";
@@ -682,13 +681,12 @@ namespace BrabeVio
                                 // The X-AnchorMailbox header routes EWS requests to the signed-in
                                 // user's mailbox.
                                 _access_paramiter.exservices.HttpHeaders.Add("X-AnchorMailbox", login_user);
-                                Microsoft.Exchange.WebServices.Data.Mailbox opfolderemail = new Microsoft.Exchange.WebServices.Data.Mailbox(login_user);
                                 try
                                 {
                                     // Listing the root folders checks that the token actually
                                     // works against the mailbox before the service is handed out.
                                     Microsoft.Exchange.WebServices.Data.FolderView fldrvw = new Microsoft.Exchange.WebServices.Data.FolderView(int.MaxValue);
-                                    Microsoft.Exchange.WebServices.Data.FindFoldersResults findResults = _access_paramiter.exservices.FindFolders(Microsoft.Exchange.WebServices.Data.WellKnownFolderName.MsgFolderRoot, fldrvw);
+                                    _access_paramiter.exservices.FindFolders(Microsoft.Exchange.WebServices.Data.WellKnownFolderName.MsgFolderRoot, fldrvw);
                                     // 900000 ms is 15 minutes, so a single request can wait that
                                     // long before timing out.
                                     _access_paramiter.exservices.Timeout = 900000;
@@ -733,7 +731,6 @@ namespace BrabeVio
             // is shown even when no refresh took place.
             try
             {
-                System.DateTimeOffset start1 = _access_paramiter.session_expire_time;
                 TokanStatus = _access_paramiter.currentmailbox + " Tokan Expire Time : " + _access_paramiter.session_expire_time.LocalDateTime.ToString();
                 TimeRemain = _access_paramiter.session_expire_time.LocalDateTime.Subtract(end).TotalMinutes;
                 TokanStatus = TokanStatus + " (Minute :" + TimeRemain.ToString() + ")";
@@ -773,7 +770,6 @@ namespace BrabeVio
             {
                 try
                 {
-                    System.DateTimeOffset start1 = _access_paramiter.session_expire_time;
                     TokanStatus = _access_paramiter.currentmailbox + " Tokan Expire Time : " + _access_paramiter.session_expire_time.LocalDateTime.ToString();
                     TimeRemain = _access_paramiter.session_expire_time.LocalDateTime.Subtract(end).TotalMinutes;
                     TokanStatus = TokanStatus + " (Minute :" + TimeRemain.ToString() + ")";
@@ -918,11 +914,10 @@ namespace BrabeVio
                                 _access_paramiter.exservices.Credentials = new Microsoft.Exchange.WebServices.Data.OAuthCredentials(authResult.AccessToken);
                                 string login_user = authResult.Account.Username;
                                 _access_paramiter.exservices.HttpHeaders.Add("X-AnchorMailbox", login_user);
-                                Microsoft.Exchange.WebServices.Data.Mailbox opfolderemail = new Microsoft.Exchange.WebServices.Data.Mailbox(login_user);
                                 try
                                 {
                                     Microsoft.Exchange.WebServices.Data.FolderView fldrvw = new Microsoft.Exchange.WebServices.Data.FolderView(int.MaxValue);
-                                    Microsoft.Exchange.WebServices.Data.FindFoldersResults findResults = _access_paramiter.exservices.FindFolders(Microsoft.Exchange.WebServices.Data.WellKnownFolderName.MsgFolderRoot, fldrvw);
+                                    _access_paramiter.exservices.FindFolders(Microsoft.Exchange.WebServices.Data.WellKnownFolderName.MsgFolderRoot, fldrvw);
                                     _access_paramiter.exservices.Timeout = 900000;
 
                                 }
@@ -961,7 +956,6 @@ namespace BrabeVio
             }
             try
             {
-                System.DateTimeOffset start1 = _access_paramiter.session_expire_time;
                 TokanStatus = _access_paramiter.currentmailbox + " Tokan Expire Time : " + _access_paramiter.session_expire_time.LocalDateTime.ToString();
                 TimeRemain = _access_paramiter.session_expire_time.LocalDateTime.Subtract(end).TotalMinutes;
                 TokanStatus = TokanStatus + " (Minute :" + TimeRemain.ToString() + ")";
@@ -1148,8 +1142,7 @@ namespace BrabeVio
                                     // getOLMCurrentFolderFileList, which uses it in file-to-folder
                                     // mode. It must be set before the file list is built.
                                     olmreader._olm_Current_selected_Folder = _olm_Current_selected_Folder = node;
-                                    List<OLMFolderFiles> olmFolderfileList = new List<OLMFolderFiles>();
-                                    olmFolderfileList = this.getOLMCurrentFolderFileList(foldername);
+                                    List<OLMFolderFiles> olmFolderfileList = this.getOLMCurrentFolderFileList(foldername);
                                     int counter = olmFolderfileList.Count;
                                     if (counter > 0)
                                     {
@@ -1313,7 +1306,7 @@ namespace BrabeVio
                                                                 // Saving Message 3/120: ( <subject> )". Here 3 is
                                                                 // the number of items processed so far and 120 is
                                                                 // the number of files in the folder.
-                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject + " )";
                                                                 ReportingMessage(displaymsg, itemCount);
                                                             }
 
@@ -1390,7 +1383,7 @@ namespace BrabeVio
                                                                             itemCount++;
                                                                             if (TempMapiMessage.Subject != null)
                                                                             {
-                                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                                string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject + " )";
                                                                                 ReportingMessage(displaymsg, itemCount);
                                                                             }
 
@@ -1467,7 +1460,7 @@ namespace BrabeVio
                                                                         itemCount++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject + " )";
                                                                             ReportingMessage(displaymsg, itemCount);
                                                                         }
                                                                     }
@@ -1531,7 +1524,7 @@ namespace BrabeVio
                                                                         itemCount++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject + " )";
                                                                             ReportingMessage(displaymsg, itemCount);
                                                                         }
                                                                     }
@@ -1596,7 +1589,7 @@ namespace BrabeVio
                                                                         itemCount++;
                                                                         if (TempMapiMessage.Subject != null)
                                                                         {
-                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject.ToString() + " )";
+                                                                            string displaymsg = msgsaveStatus + " -- Saving Message " + itemCount.ToString() + "/" + counter.ToString() + ": ( " + TempMapiMessage.Subject + " )";
                                                                             ReportingMessage(displaymsg, itemCount);
                                                                         }
 
@@ -1788,10 +1781,10 @@ namespace BrabeVio
                 }
                 if (objectListView1.SelectedItem != null)
                 {
-                    string filePath = objectListView1.SelectedItem.Text.ToString();
+                    string filePath = objectListView1.SelectedItem.Text;
                     // The second column holds the mailbox, matching the column order set in the
                     // designer.
-                    string mailbox = objectListView1.SelectedItem.SubItems[1].Text.ToString();
+                    string mailbox = objectListView1.SelectedItem.SubItems[1].Text;
 
                     if (filePath != "" && this.MailBoxList.Count > 0)
                     {

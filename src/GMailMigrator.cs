@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using BrabeVio;
 using Aspose.Email.Storage.Pst;
 using vsoftware_comman_api;
-using MapiMessageItemBase = Aspose.Email.Mapi.MapiMessageItemBase;
 
 namespace BrabeVio
 {
@@ -503,16 +502,11 @@ namespace BrabeVio
 
                                     if (!objFolderPI.FolderPath.Contains("com.microsoft.__Attachments") & !string.IsNullOrEmpty(path))
                                     {
-                                        // This local tempPath hides the form field only inside
-                                        // this block; ImportMailItems still uses the field.
-                                        string tempPath = objFolderPI.FolderPath;
-
                                         // Both are set because getOLMCurrentFolderFileList reads
                                         // the form's field and the reader reads its own.
                                         olmreader._olm_Current_selected_Folder = _olm_Current_selected_Folder = objFolderPI;
 
-                                        List<OLMFolderFiles> folderPIResultList = new List<OLMFolderFiles>();
-                                        folderPIResultList = getOLMCurrentFolderFileList(tempPath);
+                                        List<OLMFolderFiles> folderPIResultList = getOLMCurrentFolderFileList(objFolderPI.FolderPath);
                                         int counter = folderPIResultList.Count;
 
                                         // Folders without message files get no IMAP folder.
@@ -632,7 +626,7 @@ namespace BrabeVio
 
                                                                                 if (message.Subject != null)
                                                                                 {
-                                                                                    string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
+                                                                                    string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject;
                                                                                     toolStripStatusL1.Text = retText;
                                                                                 }
 
@@ -642,7 +636,7 @@ namespace BrabeVio
                                                                     {
                                                                         if (message.Subject != null)
                                                                         {
-                                                                            string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject.ToString();
+                                                                            string retText = "Please wait Saving Message : (" + itemCount.ToString() + "/" + counter.ToString() + " Items) " + Environment.NewLine + message.Subject;
                                                                             toolStripStatusL1.Text = retText;
                                                                         }
                                                                     }
