@@ -1,4 +1,4 @@
-// Stand-in for ObjectListView (BrightIdeasSoftware), a paid-for list control that is not served here.
+// Stand-in for ObjectListView (BrightIdeasSoftware), a list control that is not served here.
 // A ListView in virtual mode over a list of objects; each cell shows the row's property named by its column's AspectName.
 using System.Collections;
 using System.Collections.Generic;
